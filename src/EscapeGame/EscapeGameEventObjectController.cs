@@ -146,10 +146,9 @@ namespace EscapeGame
 				if (!string.IsNullOrEmpty (e.TriggerFlagName)) {
 					isTriggered = SingletonMonoBehaviour<EscapeGameFlagManager>.Instance.HasFlag (e.TriggerFlagName);
 				}
-				// When both conditions are set, the selected-item check overwrites the flag
-				// result, so only the item decides.
+				// When both conditions are set, both must hold.
 				if (!string.IsNullOrEmpty (e.TriggerSelectedItemName)) {
-					isTriggered = SingletonMonoBehaviour<EscapeGameItemManager>.Instance.IsSpcifiedItemSelected (e.TriggerSelectedItemName);
+					isTriggered = isTriggered && SingletonMonoBehaviour<EscapeGameItemManager>.Instance.IsSpcifiedItemSelected (e.TriggerSelectedItemName);
 				}
 
 				if (isTriggered) {

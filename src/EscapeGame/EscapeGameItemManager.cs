@@ -324,7 +324,7 @@ namespace EscapeGame
             return ownedItemList.Any(x => x.ItemName.Equals(itemName));
         }
 
-        public void ShowItemPopup(string itemName, bool isNew)
+        public void ShowItemPopup(string itemName, bool isNew = true)
         {
             ItemData item = itemMasterList.FirstOrDefault(x => x.ItemName.Equals(itemName));
 
