@@ -122,7 +122,9 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }
 
-		internal Component GetComponent(Type type) { return components.FirstOrDefault(type.IsInstanceOfType); }
+		public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
+
+		public Component GetComponent(Type type) { return components.FirstOrDefault(type.IsInstanceOfType); }
 
 		public void SendMessage(string methodName, object value)
 		{
@@ -153,7 +155,7 @@ namespace UnityEngine
 		internal bool awoken;
 		internal bool started;
 
-		internal bool isActiveAndEnabled { get { return enabled && gameObject.activeInHierarchy && !destroyed; } }
+		public bool isActiveAndEnabled { get { return enabled && gameObject.activeInHierarchy && !destroyed; } }
 
 		/// <summary>The engine's work for this component in one frame.</summary>
 		internal virtual void Tick() { }

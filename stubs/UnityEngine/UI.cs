@@ -40,7 +40,6 @@ namespace UnityEngine.UI
 		public string text { get; set; } = string.Empty;
 	}
 
-	[RequireComponent(typeof(Image))]
 	public class Button : MonoBehaviour, IPointerClickHandler
 	{
 		public UnityEvent onClick { get; } = new UnityEvent();
