@@ -17,11 +17,11 @@ namespace UnityEngine
 			protected override List<MemberInfo> GetSerializableMembers(Type type)
 			{
 				var members = new List<MemberInfo>();
-				if (!type.IsSerializable && !typeof(Object).IsAssignableFrom(type)) return members;
+				if (!type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(type)) return members;
 				for (var t = type; t != null && t != typeof(object); t = t.BaseType)
 				{
 					members.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-						.Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized));
+						.Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute))));
 				}
 				return members;
 			}
