@@ -29,6 +29,9 @@ namespace PreviewLabs
 			}
 		}
 
+		/// <summary>A new run of the program reads the file afresh.</summary>
+		internal static void Unload() { values = null; }
+
 		private static void Flush() { File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values)); }
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
