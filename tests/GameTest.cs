@@ -19,6 +19,10 @@ namespace EscapeGame.Tests
 		private readonly string saveFolder = Path.Combine(Path.GetTempPath(), "escape-test-" + Guid.NewGuid().ToString("N"));
 		protected int expectedErrors;
 
+		protected static EscapeGameFlagManager Flags { get { return EscapeGameFlagManager.Instance; } }
+
+		protected static EscapeGameItemManager Items { get { return EscapeGameItemManager.Instance; } }
+
 		protected GameTest()
 		{
 			EngineLoop.SavePath = saveFolder;

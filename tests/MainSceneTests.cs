@@ -9,10 +9,6 @@ namespace EscapeGame.Tests
 {
 	public class MainSceneTests : GameTest
 	{
-		private static EscapeGameItemManager Items { get { return EscapeGameItemManager.Instance; } }
-
-		private static EscapeGameFlagManager Flags { get { return EscapeGameFlagManager.Instance; } }
-
 		/// <summary>The stars in order open the safe; the gear it gives flies to the first slot.</summary>
 		private static void GetGear()
 		{

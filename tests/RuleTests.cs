@@ -9,10 +9,6 @@ namespace EscapeGame.Tests
 {
 	public class RuleTests : GameTest
 	{
-		private static EscapeGameFlagManager Flags { get { return EscapeGameFlagManager.Instance; } }
-
-		private static EscapeGameItemManager Items { get { return EscapeGameItemManager.Instance; } }
-
 		[Fact]
 		public void Flags_PlainCounterAndSequentialRules_ExactMatch_DeleteByBareName()
 		{
