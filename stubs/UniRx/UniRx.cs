@@ -79,16 +79,14 @@ namespace UniRx.Triggers
 	{
 		public class OnStateInfo
 		{
-			public Animator Animator { get; internal set; }
 			public AnimatorStateInfo StateInfo { get; internal set; }
-			public int LayerIndex { get; internal set; }
 		}
 
 		private readonly Subject<OnStateInfo> stateUpdate = new Subject<OnStateInfo>();
 
 		public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 		{
-			stateUpdate.OnNext(new OnStateInfo { Animator = animator, StateInfo = stateInfo, LayerIndex = layerIndex });
+			stateUpdate.OnNext(new OnStateInfo { StateInfo = stateInfo });
 		}
 
 		public Observable<OnStateInfo> OnStateUpdateAsObservable() { return stateUpdate; }

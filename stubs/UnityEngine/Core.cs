@@ -28,8 +28,6 @@ namespace UnityEngine
 		{
 			return new Vector3(Mathf.Lerp(a.x, b.x, t), Mathf.Lerp(a.y, b.y, t), Mathf.Lerp(a.z, b.z, t));
 		}
-
-		public override string ToString() { return string.Format("({0:0.#}, {1:0.#}, {2:0.#})", x, y, z); }
 	}
 
 	public struct Color

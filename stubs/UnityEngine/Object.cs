@@ -88,8 +88,6 @@ namespace UnityEngine
 
 		public Transform transform { get { return (Transform)components[0]; } }
 
-		public bool activeSelf { get { return active; } }
-
 		public bool activeInHierarchy
 		{
 			get { return active && !destroyed && !isPrefab && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
@@ -132,8 +130,6 @@ namespace UnityEngine
 				EngineLoop.Call(behaviour, methodName, value);
 			}
 		}
-
-		public override string ToString() { return name; }
 	}
 
 	public class Component : Object

@@ -72,7 +72,6 @@ namespace UnityEngine.EventSystems
 {
 	public class PointerEventData
 	{
-		public Vector3 position { get; set; }
 	}
 
 	public interface IPointerClickHandler
