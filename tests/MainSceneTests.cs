@@ -1,5 +1,6 @@
 using System.Linq;
 using EscapeGame.Common;
+using EscapeGameHost;
 using NendUnityPlugin.AD;
 using UnityEngine;
 using UnityEngine.UI;
@@ -263,6 +264,17 @@ namespace EscapeGame.Tests
 			Assert.True(Flags.HasFlag("CabinetCleared"));
 			Assert.Equal("item_battery", SpriteOf("ItemImage"));
 			Assert.Contains("[1,0,2]", Saved("ArrangeGimmickCleared_CabinetArrange_CabinetCleared"));
+		}
+
+		[Fact]
+		public void M10_AMoveIntoAnEmptySlotThatCompletesTheAnswerRunsTheClearEvent()
+		{
+			Restart("Main");
+			EscapeGamePopupManager.Instance.CreateBgPopup("CabinetPopup");
+			Wait(0.5f);
+			Loader.Set(Find("CabinetArrange").GetComponent<EscapeGameArrangeGimmickController>(), "answerIndexArray", new object[] { 1, 0, -1 });
+			TapAll("GemSlot1", "GemSlot3", "GemSlot2", "GemSlot1", "GemSlot3", "GemSlot2");
+			Assert.True(Flags.HasFlag("CabinetCleared"));
 		}
 
 		[Fact]

@@ -101,13 +101,22 @@ namespace EscapeGame
                             currentElementIndexList[selectedSlotIndex] = tempCurrentElementIndex;
                             currentElementIndexList[tempIndex] = prevIndex;
 
-                            if (elementTapSound != null)
+                            RefreshAllSlotImages();
+                            DeselectAllSlots();
+
+                            if (IsAnswerCorrect())
+                            {
+                                if (correctSound != null)
+                                {
+                                    SingletonMonoBehaviour<SoundManager>.Instance.PlaySe(correctSound);
+                                }
+
+                                Clear();
+                            }
+                            else if (elementTapSound != null)
                             {
                                 SingletonMonoBehaviour<SoundManager>.Instance.PlaySe(elementTapSound);
                             }
-
-                            RefreshAllSlotImages();
-                            DeselectAllSlots();
 
                             SaveCurrentElementIndexList();
                         }
