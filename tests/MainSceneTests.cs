@@ -219,6 +219,11 @@ namespace EscapeGame.Tests
 			Assert.Equal("The picture tells an order.", Get<Text>("HintText").text);
 			Tap("HintTapArea");
 			Assert.Null(Find("HintBG"));
+
+			// A movie played with no callback does not run the last one again.
+			AdManager.Instance.PlayMovieAds(null);
+			Wait(3.5f);
+			Assert.Null(Find("HintBG"));
 		}
 
 		[Fact]

@@ -106,7 +106,7 @@ namespace EscapeGame.Common
                 AdfurikunMovieRewardUtility.instance.playMovieReward();
                 isMoviePlaying = true;
 
-                if (onMovieFinished != null) { OnMovieAdFinished = onMovieFinished; }
+                OnMovieAdFinished = onMovieFinished;
             }
         }
 
