@@ -16,8 +16,8 @@ namespace EscapeGame.Tests
 			Flags.AddFlag("A,B");
 			Assert.True(Flags.HasFlag("A") && Flags.HasFlag("B"));
 			Flags.AddFlag("Knock=2");
-			Assert.False(Flags.HasFlag("Knock=2"));
-			Flags.AddFlag("Knock+5");
+			Assert.True(Flags.HasFlag("Knock=2"));
+			Flags.AddFlag("Knock+1");
 			Assert.True(Flags.HasFlag("Knock=3"));
 			Flags.AddFlag("Knock-1");
 			Assert.True(Flags.HasFlag("Knock=2"));

@@ -82,8 +82,8 @@ namespace EscapeGame
                     string sign = match.Groups["sign"].Value;
                     string number = match.Groups["num"].Value;
 
-                    // Counter flags keep a running total; an entry with no "+" is subtracted, so
-                    // "key=2" on a new counter stores -2.
+                    // Counter flags keep a running total: "key+2" or "key=+2" adds, "key-2"
+                    // subtracts and "key=2" sets; a new counter starts from 0.
                     if (IsCounterFlag(flagName))
                     {
                         // int.Parse throws on an empty number, so a counter or sequential entry
@@ -92,9 +92,13 @@ namespace EscapeGame
                         //// 辞書にすでに値が登録されていれば、現在の値と合算、登録されていなければ、数値をそのまま登録
                         if (flagCounterDict.ContainsKey(flagName))
                         {
-                            if (sign.Equals("+"))
+                            if (sign.Equals("+") || sign.Equals("=+"))
                             {
                                 flagCounterDict[flagName] += num;
+                            }
+                            else if (sign.Equals("="))
+                            {
+                                flagCounterDict[flagName] = num;
                             }
                             else
                             {
@@ -103,7 +107,7 @@ namespace EscapeGame
                         }
                         else
                         {
-                            if (sign.Equals("+"))
+                            if (sign.Equals("+") || sign.Equals("=+") || sign.Equals("="))
                             {
                                 flagCounterDict[flagName] = num;
                             }
