@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using EscapeGame.Common;
+using EscapeGameHost;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -51,6 +52,40 @@ namespace EscapeGame.Tests
 			Items.DeleteItem("Battery");
 			Items.AddItem("Gear");
 			Assert.Equal("The gear fits the dial in the shelf drawer.", FirstHintLine());
+		}
+
+		[Fact]
+		public void Typing_ANewHintWhileALineTypesStopsTheOldTyper_EmptyHintAndStoryLinesLetTheTapAdvance()
+		{
+			Restart("Main");
+			var hint = EscapeGameHintManager.Instance;
+			hint.StartHint();
+			Wait(0.5f);
+			hint.StartHint();
+			Wait(0.7f);
+			Tap("HintTapArea");
+			Wait(1.5f);
+			Assert.Equal("Look at every wall of the room.", Get<Text>("HintText").text);
+
+			var hintData = ScriptableObject.CreateInstance<EscapeGameHintData>();
+			hintData.param.Add(new EscapeGameHintData.Param { Flag = "", Item = "", Contents = "" });
+			hintData.param.Add(new EscapeGameHintData.Param { Flag = "", Item = "", Contents = "Next." });
+			Loader.Set(hint, "hintData", hintData);
+			hint.StartHint();
+			Wait(0.5f);
+			Tap("HintTapArea");
+			Wait(0.5f);
+			Assert.Equal("Next.", Get<Text>("HintText").text);
+
+			var story = ScriptableObject.CreateInstance<EscapeGameStoryScript>();
+			story.param.Add(new EscapeGameStoryScript.Param { GroupName = "Empty", Command = "Talk", Contents = "" });
+			story.param.Add(new EscapeGameStoryScript.Param { GroupName = "Empty", Command = "Talk", Contents = "Next." });
+			Loader.Set(EscapeGameStoryManager.Instance, "scriptData", story);
+			EscapeGameStoryManager.Instance.StartScript("Empty");
+			Wait(0.5f);
+			Tap("StoryTapArea");
+			Wait(0.5f);
+			Assert.Equal("Next.", Get<Text>("StoryText").text);
 		}
 
 		private static string FirstHintLine()

@@ -40,6 +40,7 @@ namespace EscapeGame
 
         private int currentIndex = 0;
         private bool isPlaying = default(bool);
+        private IDisposable typingDisposable;
 
         private List<EscapeGameHintData.Param> hintList = new List<EscapeGameHintData.Param>();
 
@@ -121,6 +122,12 @@ namespace EscapeGame
 
         private void PlayCurrentHint()
         {
+            // Only one line types at a time; the previous typer stops here.
+            if (typingDisposable != null)
+            {
+                typingDisposable.Dispose();
+            }
+
             if (currentIndex >= hintList.Count)
             {
                 hintBGImage.gameObject.SetActive(false);
@@ -137,11 +144,12 @@ namespace EscapeGame
             //台詞の長さ
             int messageLength = message.Length;
 
-            isPlaying = true;
+            // An empty line has nothing to type, so the next tap advances.
+            isPlaying = messageLength > 0;
 
             // Emits at most one character every 0.02 s, so a 50-character line takes about one
             // second.
-            this.UpdateAsObservable()
+            typingDisposable = this.UpdateAsObservable()
                 .ThrottleFirst(TimeSpan.FromSeconds(0.02f))
                 .Where(x => currentCharaIndex < messageLength)
                 .Subscribe(x =>

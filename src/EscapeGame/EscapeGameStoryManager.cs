@@ -50,6 +50,8 @@ namespace EscapeGame
 		private bool isPlaying = false;
 
 		private bool isSkipped = false;
+
+		private IDisposable typingDisposable;
 		//---------------------------------------------------
 		// メソッド
 		//---------------------------------------------------
@@ -63,8 +65,8 @@ namespace EscapeGame
 			tapAreaImage.OnPointerClickAsObservable()
 				.Subscribe(x =>
 				{
-					// A tap while typing or fading only flags a skip; otherwise it advances to the
-					// next row.
+					// A tap while typing or fading only flags a skip, which the next Talk line clears
+					// when it starts; otherwise it advances to the next row.
 					if (isPlaying)
 					{
 						isSkipped = true;
@@ -99,6 +101,12 @@ namespace EscapeGame
 		/// </summary>
 		private void PlayCurrentScript()
 		{
+			// Only one line types at a time; the previous typer stops here.
+			if (typingDisposable != null)
+			{
+				typingDisposable.Dispose();
+			}
+
 			// Past the last row the story panel is hidden and play stops.
 			if (currentIndex >= scriptList.Count)
 			{
@@ -120,11 +128,13 @@ namespace EscapeGame
 				var showMessage = new StringBuilder();
 				int currentCharaIndex = 0;
 				int messageLength = message.Length;
-				isPlaying = true;
+				isSkipped = false;
+				// An empty line has nothing to type, so the next tap advances.
+				isPlaying = messageLength > 0;
 
 				// ThrottleFirst lets at most one character through per 0.02 s, so a 50-character
 				// line takes at least a second to type.
-				this.UpdateAsObservable()
+				typingDisposable = this.UpdateAsObservable()
 					.ThrottleFirst(TimeSpan.FromSeconds(0.02f))
 					.Where(x => currentCharaIndex < messageLength)
 					.Subscribe(x =>
@@ -179,8 +189,8 @@ namespace EscapeGame
 			{
 				isPlaying = true;
 				// Duration is in seconds, since it is compared against summed Time.deltaTime. A
-				// zero duration gives an infinite ratio, so the fade completes on its first frame
-				// without touching alpha.
+				// zero duration gives an infinite ratio, so the fade completes on its first frame;
+				// completion sets the end alpha.
 				double duration = scriptData.Duration;
 				float time = 0f;
 
@@ -196,6 +206,7 @@ namespace EscapeGame
 					},
 					() =>
 					{
+						fadeImage.color = new Color(fadeImage.color.r, fadeImage.color.g, fadeImage.color.b, 1f);
 						isPlaying = false;
 						currentIndex++;
 						PlayCurrentScript();
@@ -220,6 +231,7 @@ namespace EscapeGame
 					},
 					() =>
 					{
+						fadeImage.color = new Color(fadeImage.color.r, fadeImage.color.g, fadeImage.color.b, 0f);
 						isPlaying = false;
 						currentIndex++;
 						PlayCurrentScript();
