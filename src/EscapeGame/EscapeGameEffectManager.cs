@@ -42,6 +42,7 @@ namespace EscapeGame
 				color.a = Mathf.Lerp (0, 1, x);
 				fadeImage.color = color;
 			}, () => {
+				fadeImage.color = new Color (fadeImage.color.r, fadeImage.color.g, fadeImage.color.b, 1);
 				if (onCompleted != null) {
 					onCompleted ();
 				}
@@ -59,6 +60,7 @@ namespace EscapeGame
 				color.a = Mathf.Lerp (1, 0, x);
 				fadeImage.color = color;
 			}, () => {
+				fadeImage.color = new Color (fadeImage.color.r, fadeImage.color.g, fadeImage.color.b, 0);
 				if (onCompleted != null) {
 					onCompleted ();
 				}
