@@ -115,10 +115,6 @@ namespace EscapeGame.Common
 			Debug.Log("●MovieCallback");
 			int status = (int)vars[0];
 
-			// ムービー>情報
-			string movieAppID = (string)vars[1];
-			string movieAdGroupID = (string)vars[2];
-
 			switch ((AdfurikunMovieRewardUtility.ADF_MovieStatus)status) 
 			{
 			case AdfurikunMovieRewardUtility.ADF_MovieStatus.PREPARE_SUCCESS:
