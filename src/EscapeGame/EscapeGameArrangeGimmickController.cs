@@ -345,9 +345,9 @@ namespace EscapeGame
 
             public void SetVisible(bool isVisible)
             {
-                var temp = slotImage.color;
-                temp.a = isVisible ? 1f : 0f;
-                slotImage.color = temp;
+                var color = slotImage.color;
+                color.a = isVisible ? 1f : 0f;
+                slotImage.color = color;
             }
 
             public void SetSelected(bool isSelected)

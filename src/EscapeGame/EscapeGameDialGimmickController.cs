@@ -60,8 +60,8 @@ namespace EscapeGame
                 var reelData = reelDataArray[i];
                 int tempIndex = i;
 
-                ReelSpriteSetData spriteSetArray = reelSpriteDataArray[reelData.SpriteSetIndex];
-                reelData.ReelImage.sprite = spriteSetArray.SpriteArray[currentIndexList[i]];
+                ReelSpriteSetData spriteSetData = reelSpriteDataArray[reelData.SpriteSetIndex];
+                reelData.ReelImage.sprite = spriteSetData.SpriteArray[currentIndexList[i]];
 
                 reelData.SetVisibleOrNot();
                 Observable.NextFrame().Subscribe(_ =>
@@ -74,12 +74,12 @@ namespace EscapeGame
                     if (reelData.IsEnable)
                     {
                         currentIndexList[tempIndex]++;
-                        if (currentIndexList[tempIndex] >= spriteSetArray.SpriteArray.Length)
+                        if (currentIndexList[tempIndex] >= spriteSetData.SpriteArray.Length)
                         {
                             currentIndexList[tempIndex] = 0;
                         }
 
-                        reelData.ReelImage.sprite = spriteSetArray.SpriteArray[currentIndexList[tempIndex]];
+                        reelData.ReelImage.sprite = spriteSetData.SpriteArray[currentIndexList[tempIndex]];
 
                         if (IsAnswerCorrect())
                         {

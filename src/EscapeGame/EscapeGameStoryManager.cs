@@ -114,17 +114,17 @@ namespace EscapeGame
 				return;
 			}
 
-			var scriptData = scriptList[currentIndex];
+			var script = scriptList[currentIndex];
 			// A command that matches none of the cases below does nothing; the next tap moves past
 			// it.
-			var command = scriptData.Command;
+			var command = script.Command;
 
 			// 「Talk」を含んでいるとき会話文を表示する
 			if (command.Equals("Talk"))
 			{
 				messageBGImage.gameObject.SetActive(true);
 				messageText.text = string.Empty;
-				string message = scriptData.Contents;
+				string message = script.Contents;
 				var showMessage = new StringBuilder();
 				int currentCharaIndex = 0;
 				int messageLength = message.Length;
@@ -191,7 +191,7 @@ namespace EscapeGame
 				// Duration is in seconds, since it is compared against summed Time.deltaTime. A
 				// zero duration gives an infinite ratio, so the fade completes on its first frame;
 				// completion sets the end alpha.
-				double duration = scriptData.Duration;
+				double duration = script.Duration;
 				float time = 0f;
 
 				this.UpdateAsObservable()
@@ -216,7 +216,7 @@ namespace EscapeGame
 			else if (command.Equals("FadeIn"))
 			{
 				isPlaying = true;
-				double duration = scriptData.Duration;
+				double duration = script.Duration;
 				float time = 0f;
 
 				this.UpdateAsObservable()
@@ -241,7 +241,7 @@ namespace EscapeGame
 			else if (command.Equals("ChangeBg"))
 			{
 				storyBGImage.enabled = true;
-				string path = string.Format("BG/{0}", scriptData.Contents);
+				string path = string.Format("BG/{0}", script.Contents);
 				// Resources.Load returns null for a missing path, which leaves the image without a
 				// sprite.
 				var bgSprite = Resources.Load<Sprite>(path);
@@ -251,13 +251,13 @@ namespace EscapeGame
 			}
 			else if (command.Equals("PlayBgm"))
 			{
-				SoundManager.Instance.PlayBgm(scriptData.Contents, 1.0f, 1.0f);
+				SoundManager.Instance.PlayBgm(script.Contents, 1.0f, 1.0f);
 				currentIndex++;
 				PlayCurrentScript();
 			}
 			else if (command.Equals("PlaySe"))
 			{
-				SoundManager.Instance.PlaySe(scriptData.Contents);
+				SoundManager.Instance.PlaySe(script.Contents);
 				currentIndex++;
 				PlayCurrentScript();
 			}
@@ -265,7 +265,7 @@ namespace EscapeGame
 			else if (command.Equals("ChangeScene"))
 			{
 				// The index is not advanced; loading the scene ends the script.
-				SceneManager.LoadScene(scriptData.Contents);
+				SceneManager.LoadScene(script.Contents);
 			}
 			else if (command.Equals("ShowBlackFilter"))
 			{
