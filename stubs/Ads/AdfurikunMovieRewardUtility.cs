@@ -9,7 +9,6 @@ public class AdfurikunMovieRewardUtility : MonoBehaviour
 {
 	public enum ADF_MovieStatus { PREPARE_SUCCESS, PREPARE_FAILURE, START, FAILURE, FINISH }
 
-	private const string MovieAppId = "movie-placeholder";
 	private const float MovieLength = 3f;
 	private static AdfurikunMovieRewardUtility utility;
 	private bool initialized;
@@ -50,6 +49,6 @@ public class AdfurikunMovieRewardUtility : MonoBehaviour
 
 	private void Report(ADF_MovieStatus status)
 	{
-		if (srcObject != null) srcObject.SendMessage("MovieRewardCallback", new ArrayList { (int)status, MovieAppId, "group-placeholder" });
+		if (srcObject != null) srcObject.SendMessage("MovieRewardCallback", new ArrayList { (int)status });
 	}
 }
